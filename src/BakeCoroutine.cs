@@ -185,7 +185,7 @@ public class BakeCoroutine
                     // 0.5.
                     percent += (float)bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex / 20;
                     if (bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex > -1 && bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex < StaticWorld.preBakedPathingCreatures.Count())
-                        percent += 0.05f * ((float)bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex / (float)AIdataPreprocessor.NodesRelevantToCreature(bake.roomPreparer.aiDataPreprocessor.aiMap.room, StaticWorld.preBakedPathingCreatures[bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex]));
+                        percent += 0.05f * ((float)bake.roomPreparer.aiDataPreprocessor.currentNode / (float)AIdataPreprocessor.NodesRelevantToCreature(bake.roomPreparer.aiDataPreprocessor.aiMap.room, StaticWorld.preBakedPathingCreatures[bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex]));
                 }
             }
         }
