@@ -31,7 +31,7 @@ public class Plugin : BaseUnityPlugin
     public void Update()
     {
         if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Space))
-            if (BakeCoroutine.Singleton == null && regionsToBake != null && currentBakeIndex < regionsToBake.Count)
+            if (!baking && BakeCoroutine.Singleton == null && regionsToBake != null && currentBakeIndex < regionsToBake.Count)
                 StartCoroutine(StartBake());
     }
 
@@ -40,6 +40,8 @@ public class Plugin : BaseUnityPlugin
     /// them together.
     /// </summary>
     static int currentBakeIndex = 0;
+    /// <summary>True while StartBake walks the regions, five-second pauses included.</summary>
+    static bool baking;
     static List<string> regionsToBake;
     static List<SlugcatStats.Name> namesToBake;
     static List<bool> forceBakeAlls;
@@ -78,11 +80,11 @@ public class Plugin : BaseUnityPlugin
                     }
                     else if (split.Length == 3)//e.g "SU_Artificer_true
                     {
+                        // An invalid boolean throws here, before anything of this line is added, and
+                        // the catch below drops this line and every line after it.
+                        forceBakeAlls.Add(bool.Parse(split[2]));
                         regionsToBake.Add(split[0]);
                         namesToBake.Add(new SlugcatStats.Name(split[1]));
-                        // An invalid boolean throws here, and the catch below drops this line and
-                        // every line after it.
-                        forceBakeAlls.Add(bool.Parse(split[2]));
                     }
                     UnityEngine.Debug.Log(string.Format("[BackgroundBaking] new bake setting: {0},{1},{2}", regionsToBake.Last(), namesToBake.Last(), forceBakeAlls.Last()));
                 }
@@ -94,6 +96,7 @@ public class Plugin : BaseUnityPlugin
 
     IEnumerator StartBake()
     {
+        baking = true;
         while (currentBakeIndex < regionsToBake.Count)
         {
             new BakeCoroutine(namesToBake[currentBakeIndex], regionsToBake[currentBakeIndex], forceBakeAlls[currentBakeIndex]);
@@ -105,5 +108,6 @@ public class Plugin : BaseUnityPlugin
             BakeCoroutine.label.text = "";
             currentBakeIndex++;
         }
+        baking = false;
     }
 }

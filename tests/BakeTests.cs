@@ -41,14 +41,14 @@ public class BakeTests
     static void AssertUntouched(string game, string room, int generation) =>
         Assert.Equal(RoomLines(room, generation), File.ReadAllLines(RoomPath(game, room)));
 
-    /// <summary>Runs the example host on the game folder and presses Space; holds Tab once a line shows
-    /// tabAfter, and ends its input after that.</summary>
-    static string RunHost(string game, string tabAfter = null)
+    /// <summary>Runs the example host on the game folder and presses Space; sends key (a tab holds Tab)
+    /// once a line shows keyAfter, and ends its input after that.</summary>
+    static string RunHost(string game, string keyAfter = null, char key = '\t')
     {
         var host = Process.Start(new ProcessStartInfo("dotnet", [Path.Combine(AppContext.BaseDirectory, "example.dll"), game])
         { RedirectStandardInput = true, RedirectStandardOutput = true });
         host.StandardInput.Write(' ');
-        if (tabAfter == null)
+        if (keyAfter == null)
             host.StandardInput.Close();
         else
             host.StandardInput.Flush();
@@ -56,11 +56,11 @@ public class BakeTests
         for (string line; (line = host.StandardOutput.ReadLine()) != null;)
         {
             output.AppendLine(line);
-            if (tabAfter != null && line.Contains(tabAfter))
+            if (keyAfter != null && line.Contains(keyAfter))
             {
-                host.StandardInput.Write('\t');
+                host.StandardInput.Write(key);
                 host.StandardInput.Close();
-                tabAfter = null;
+                keyAfter = null;
             }
         }
         host.WaitForExit();
@@ -88,8 +88,10 @@ public class BakeTests
     public void SetupAndSpaceBakeTheListedRegionsInOrder()
     {
         var game = MakeGame("SU\n\nXX_Artificer\nHI_Red_true\n", ("SU_A01", 1), ("SU_B2", 5), ("HI_A", 5), ("HI_B12", 7));
-        var output = RunHost(game);
+        // Space again in the pause after the first region starts no second bake loop.
+        var output = RunHost(game, "baking finished", ' ');
 
+        Assert.Single(Regex.Matches(output, "setup bake for SU"));
         Assert.Contains("new bake setting: SU,White,False", output);
         Assert.Contains("new bake setting: XX,Artificer,False", output);
         Assert.Contains("new bake setting: HI,Red,True", output);
@@ -118,7 +120,7 @@ public class BakeTests
     public void TabQuitsOnceTheFirstRoomIsWritten()
     {
         var game = MakeGame("TA", ("TA_A", 1), ("TA_B", 1), ("TA_C", 1));
-        RunHost(game, tabAfter: "bake finished");
+        RunHost(game, "bake finished");
 
         AssertRewritten(game, "TA_A", 1);
         AssertUntouched(game, "TA_B", 1);
@@ -145,6 +147,7 @@ public class BakeTests
         var output = RunHost(game);
 
         Assert.Contains("FormatException", output);
+        Assert.DoesNotContain("ArgumentOutOfRangeException", output);
         AssertRewritten(game, "SU_A01", 1);
         AssertUntouched(game, "HI_A", 1);
     }
