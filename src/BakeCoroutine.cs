@@ -31,15 +31,15 @@ public class BakeCoroutine
     /// Time budget per frame in seconds; the default 1/180 gives about 5.5 ms of work before
     /// yielding.
     /// </summary>
-    private readonly float maxTimeStacker;
+    private readonly float maxTimePerFrame;
     private readonly bool forceBakeAll;
     private readonly string regionName;
     List<BakeData> bakes = new List<BakeData>();
     List<string> finishedRooms = new List<string>();
 
-    public BakeCoroutine(SlugcatStats.Name name, string regionName, bool forceBakeAll, float maxTimeStacker = 1f / 180)
+    public BakeCoroutine(SlugcatStats.Name name, string regionName, bool forceBakeAll, float maxTimePerFrame = 1f / 180)
     {
-        this.maxTimeStacker = maxTimeStacker;
+        this.maxTimePerFrame = maxTimePerFrame;
         this.forceBakeAll = forceBakeAll;
         this.regionName = regionName;
         foreach (var r in Region.LoadAllRegions(name))
@@ -89,7 +89,7 @@ public class BakeCoroutine
         while (!worldLoader.Finished)
         {
             worldLoader.Update();
-            if ((DateTime.Now - loadingLast).TotalSeconds > maxTimeStacker)
+            if ((DateTime.Now - loadingLast).TotalSeconds > maxTimePerFrame)
             {
                 loadingLast = DateTime.Now;
                 label.text = $"loading world {regionName}, spent time:{(int)(DateTime.Now - startLoadingWorld).TotalSeconds}";
@@ -128,7 +128,7 @@ public class BakeCoroutine
             if (!bakedata.roomPreparer.done)
             {
                 bakedata.roomPreparer.Update();
-                if ((DateTime.Now - last).TotalSeconds > maxTimeStacker)
+                if ((DateTime.Now - last).TotalSeconds > maxTimePerFrame)
                 {
                     yield return null;
                     // The elapsed time is measured up to the previous yield, so it lags the wall
