@@ -184,8 +184,8 @@ public class BakeCoroutine
                     // Each processed creature counts as 1/20 of a room, so 10 creatures done gives
                     // 0.5.
                     percent += (float)bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex / 20;
-                    if (bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex > -1 && bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex < StaticWorld.preBakedPathingCreatures.Count())
-                        percent += 0.05f * ((float)bake.roomPreparer.aiDataPreprocessor.currentNode / (float)AIdataPreprocessor.NodesRelevantToCreature(bake.roomPreparer.aiDataPreprocessor.aiMap.room, StaticWorld.preBakedPathingCreatures[bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex]));
+                    if (bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex < StaticWorld.preBakedPathingCreatures.Count())
+                        percent += 0.05f * ((float)bake.roomPreparer.aiDataPreprocessor.currentNode / AIdataPreprocessor.NodesRelevantToCreature(bake.roomPreparer.aiDataPreprocessor.aiMap.room, StaticWorld.preBakedPathingCreatures[bake.roomPreparer.aiDataPreprocessor.currentCreatureIndex]));
                 }
             }
         }
